@@ -1,12 +1,10 @@
 using SelviRa.Core.Helpers;
 using SelviRa.FcControllerComponents.Models.ExportModel;
-using SelviRa.Core.Interfaces;
 using SelviRa.Core.Services;
 using SelviRa.Interfaces;
 using SelviRa.Model.ExportModel;
 using SelviRa.Model.InnerModel;
 using SelviRa.Model.InnerModel.TreeNode;
-using SelviRa.Toolkit.Interfaces;
 using SelviRa.Toolkit.ViewMdoels;
 using Newtonsoft.Json;
 using Prism.Commands;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SelviRa.Model.Enums;
 using SelviRa.Model.InnerModel.TreeNode;
-using SelviRa.Toolkit.Interfaces;
 using Newtonsoft.Json;
 using SelviRa.Core.Helpers;
 using SelviRa.Core.Services;

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SelviRa.Model.Enums;
 using SelviRa.Model.InnerModel.TreeNode;
-using SelviRa.Toolkit.Interfaces;
 using Newtonsoft.Json;
 using SelviRa.Model.Attributes;
 using SelviRa.Core.Helpers;
@@ -18,7 +17,6 @@ using SelviRa.Core.Services;
 using SelviRa.Interfaces;
 using SelviRa.Model.ExportModel;
 using SelviRa.FcControllerComponents.Models.ExportModel;
-using SelviRa.Core.Interfaces;
 
 namespace SelviRa.FcControllerComponents.ViewModels
 {
