@@ -80,7 +80,7 @@ namespace SelviRa.Model.InnerModel
         public string name { get; set; }
         public DataCountMode CountMode { get; set; }
         public int colCount { get; set; }
-        public string Guid { get; set; } = System.Guid.NewGuid().ToString();
+        public string Guid { get; set; } = System.Guid.NewGuid().ToString("N");
     }
 
     public class SignalCollectInfo
@@ -90,7 +90,7 @@ namespace SelviRa.Model.InnerModel
         public int signalLen { get; set; }
         public DataCountMode CountMode { get; set; }
         public int colCount { get; set; }
-        public string Guid { get; set; } = System.Guid.NewGuid().ToString();
+        public string Guid { get; set; } = System.Guid.NewGuid().ToString("N");
     }
 
     /// <summary>An entry of a component file: a block that the designer's palette offers.</summary>

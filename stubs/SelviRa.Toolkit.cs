@@ -14,7 +14,7 @@ namespace SelviRa.Toolkit.ViewMdoels
     /// <summary>A block on a design: its templates, its place among the other blocks, and what it exports.</summary>
     public class InvokableBase : BindableBase
     {
-        public string Guid { get; set; } = System.Guid.NewGuid().ToString();
+        public string Guid { get; set; } = System.Guid.NewGuid().ToString("N");
 
         public string DisplayName { get; set; }
 

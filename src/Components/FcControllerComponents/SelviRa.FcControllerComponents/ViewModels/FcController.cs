@@ -96,6 +96,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
             result.FcPort = FcPort;
             result.IP = IP;
+            result.Port = Port;
 
             return result;
         }
@@ -110,9 +111,12 @@ namespace SelviRa.FcControllerComponents.ViewModels
             }
             exportModel.FcPort = ObjHelper.GetProperty<int>(DataModel, "FcPort");
             exportModel.IP = ObjHelper.GetProperty<string>(DataModel, "IP");
+            exportModel.Port = ObjHelper.GetProperty<int>(DataModel, "Port");
 
             var result = new List<ICodeResourceService>();
             var ctrlCode = new PythonCodeResourceService(BlockType.Controller);
+            ctrlCode.SetCodeSnippet(new CodeSnippet(DataModel.Guid, CodeSnippetSpaceStringHelper.tabSig
+                + $"gv.controller{DataModel.Guid} = FcController('{exportModel.IP}', {exportModel.Port}, {exportModel.FcPort})"));
             result.Add(ctrlCode);
 
             return result;

@@ -87,7 +87,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
                 isAllMsg = value;
 
-                RaisePropertyChanged("isAllMsg");
+                RaisePropertyChanged("AllMsg");
 
             }
         }
@@ -130,7 +130,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
         {
             get
             {
-                FcStartCollection preActionFcStartCollection = null;
+                preActionFcStartCollection = null;
                 if (LogicDesign != null)
                 {
                     LogicDesign.TotalInvItems.Select(x => x.TargetGuidList).ToList().ForEach(x =>
@@ -155,6 +155,10 @@ namespace SelviRa.FcControllerComponents.ViewModels
                             if (item.Selected)
                             {
                                 selectedMsgDict[item.model.Guid] = "";
+                            }
+                            else
+                            {
+                                selectedMsgDict.Remove(item.model.Guid);
                             }
                         }
                         msgCollectInfoViewModels.Clear();
@@ -231,6 +235,8 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
         private ObservableCollection<MsgCollectInfoSelectViewModel> msgCollectInfoViewModels = new ObservableCollection<MsgCollectInfoSelectViewModel>();
 
+        private FcStartCollection preActionFcStartCollection;
+
 
         private DelegateCommand<Window> _OkCommand;
         private DelegateCommand<Window> _CancelCommand;
@@ -248,6 +254,63 @@ namespace SelviRa.FcControllerComponents.ViewModels
                 IsInternal = true,
             });
             return base_result;
+        }
+
+        public override ElementModel ExportProperties(ElementModel dataModel = null)
+        {
+            _ = MsgCollectInfoViewModels;
+            var model = new FcMsgCollectionModel();
+            base.ExportProperties(model);
+            model.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
+            model.IsAllMsg = AllMsg;
+            model.colMode = preActionFcStartCollection.ColMode;
+            model.colMsgs = preActionFcStartCollection.colMsgs;
+            model.selectedMsgDict = selectedMsgDict;
+            model.VariableGuid = VariableGuid;
+            return model;
+        }
+
+        public override List<ICodeResourceService> GetCodeResourceServices(ElementModel DataModel)
+        {
+            var tab = CodeSnippetSpaceStringHelper.tabSig;
+            var model = new FcMsgCollectionModel();
+            model.fatherGuid = DataModel.GetProperty<string>("fatherGuid");
+            model.IsAllMsg = DataModel.GetProperty<bool>("IsAllMsg");
+            model.colMode = DataModel.GetProperty<CollectMode>("colMode");
+            model.colMsgs = DataModel.GetProperty<List<MsgCollectInfo>>("colMsgs");
+            model.selectedMsgDict = DataModel.GetProperty<Dictionary<string, string>>("selectedMsgDict");
+            model.VariableGuid = DataModel.GetProperty<string>("VariableGuid");
+            var serviceList = new List<ICodeResourceService>();
+            var service = new PythonCodeResourceService(BlockType.business);
+            var controllerName = "gv.controller" + model.fatherGuid;
+
+            var pyCode = "listMsgs=[]\r\n";
+            if (model.IsAllMsg)
+            {
+                pyCode += tab + "msgIdlist = " + controllerName + ".getAllColMsgInfo()\r\n"
+                          + tab + "for msgId in msgIdlist:\r\n"
+                          + tab + tab + "listMsgs.extend(" + controllerName + ".getColMsg(msgId))\r\n";
+            }
+            else if (model.colMode == CollectMode.COLLECT_BY_MSG)
+            {
+                foreach (var item in model.colMsgs)
+                {
+                    if (model.selectedMsgDict.ContainsKey(item.Guid))
+                    {
+                        pyCode += tab + $"listMsgs.extend({controllerName}.getColMsg({item.id}))" + "\r\n";
+                    }
+                }
+            }
+            var varName = "gv.var_" + model.VariableGuid;
+            pyCode = pyCode + tab + "for msg in listMsgs:\r\n"
+                            + tab + tab + "obj = Object" + DataModel.Guid + "()\r\n"
+                            + tab + tab + "obj.s_0001 = msg.msgId\r\n"
+                            + tab + tab + "obj.s_0002 = msg.timestamp\r\n"
+                            + tab + tab + "obj.s_0003 = msg.raw\r\n"
+                            + tab + tab + varName + ".append(obj)\r\n";
+            service.SetCodeSnippet(new CodeSnippet(DataModel.Guid, tab + pyCode));
+            serviceList.Add(service);
+            return serviceList;
         }
     }
 

@@ -152,6 +152,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
                         foreach (var item in msgCollectInfoViewModels)
                         {
                             if (item.Selected) { selectedSigDict[item.model.Guid] = ""; }
+                            else { selectedSigDict.Remove(item.model.Guid); }
                         }
                         msgCollectInfoViewModels.Clear();
                         Dictionary<string, string> currentSigDict = new Dictionary<string,string>();
@@ -237,6 +238,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
         public override ElementModel ExportProperties(ElementModel dataModel = null)
         {
+            _ = SigCollectInfoViewModels;
             var model = new FcSignalCollectionModel();
             base.ExportProperties(model);
             model.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;

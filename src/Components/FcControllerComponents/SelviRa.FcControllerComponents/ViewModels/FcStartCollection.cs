@@ -450,7 +450,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
                 }
             }
 
-            content += $"{gvController}.startCol({(int)model.ColTimeMode},{model.CatchTimeSpan.Seconds},{model.EndColMsgId},{model.EndColSignalPos},{model.EndColSignalLen},{model.EndColSignalValue})" + "\r\n";
+            content += $"{gvController}.startCol({(int)model.ColTimeMode},{(int)model.CatchTimeSpan.TotalSeconds},{model.EndColMsgId},{model.EndColSignalPos},{model.EndColSignalLen},{model.EndColSignalValue})" + "\r\n";
 
 
             CodeResourceService.SetCodeSnippet(new CodeSnippet(DataModel.Guid, space + content));
