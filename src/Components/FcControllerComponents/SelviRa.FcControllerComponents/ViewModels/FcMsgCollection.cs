@@ -263,8 +263,8 @@ namespace SelviRa.FcControllerComponents.ViewModels
             base.ExportProperties(model);
             model.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
             model.IsAllMsg = AllMsg;
-            model.colMode = preActionFcStartCollection.ColMode;
-            model.colMsgs = preActionFcStartCollection.colMsgs;
+            model.colMode = preActionFcStartCollection?.ColMode ?? default(CollectMode);
+            model.colMsgs = preActionFcStartCollection?.colMsgs;
             model.selectedMsgDict = selectedMsgDict;
             model.VariableGuid = VariableGuid;
             return model;

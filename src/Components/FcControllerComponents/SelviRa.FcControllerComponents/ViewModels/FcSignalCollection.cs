@@ -130,6 +130,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
         {
             get
             {
+                preActionFcStartCollection = null;
                 if (LogicDesign != null)
                 {
                     LogicDesign.TotalInvItems.Select(x => x.TargetGuidList)?.ToList().ForEach(x => {
@@ -243,8 +244,8 @@ namespace SelviRa.FcControllerComponents.ViewModels
             base.ExportProperties(model);
             model.fatherGuid = LogicDesign.TotalInvItems.Where(x => x.Guid == RelevanceControllerGuid).First().Guid;
             model.IsAllSig = AllSig;
-            model.colMode = preActionFcStartCollection.ColMode;
-            model.colSignals = preActionFcStartCollection.colSignals;
+            model.colMode = preActionFcStartCollection?.ColMode ?? default(CollectMode);
+            model.colSignals = preActionFcStartCollection?.colSignals;
             model.selectedSigDict = selectedSigDict;
             model.VariableGuid = VariableGuid;
             return model;

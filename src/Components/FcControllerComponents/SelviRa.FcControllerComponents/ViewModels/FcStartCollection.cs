@@ -386,6 +386,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
             model.colMode = ColMode;
             model.colMsgs = colMsgs;
+            model.colSignals = colSignals;
 
             return model;
         }
@@ -403,6 +404,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
             model.EndColSignalLen = DataModel.GetProperty<int>("EndColSignalLen");
             model.EndColSignalValue = DataModel.GetProperty<int>("EndColSignalValue");
             model.colMsgs = DataModel.GetProperty<List<MsgCollectInfo>>("colMsgs");
+            model.colSignals = DataModel.GetProperty<List<SignalCollectInfo>>("colSignals");
 
             var space = CodeSnippetSpaceStringHelper.tabSig;
 
@@ -432,7 +434,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
             }
             else if (model.colMode == CollectMode.COLLECT_BY_SIGNAL)
             {
-                foreach (var signal in colSignals)
+                foreach (var signal in model.colSignals)
                 {
                     var isNum = "False";
                     var isTime = "False";

@@ -9,6 +9,7 @@ namespace SelviRa.FcControllerComponents.Models.ExportModel
     {
 
         public List<MsgCollectInfo> colMsgs { get; set; }
+        public List<SignalCollectInfo> colSignals { get; set; }
 
         public CollectMode colMode { get; set; }
 
