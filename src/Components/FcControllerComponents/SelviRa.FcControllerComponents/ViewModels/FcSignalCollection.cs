@@ -122,7 +122,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
 
 
-        private ObservableCollection<SigCollectInfoSelectViewModel> msgCollectInfoViewModels = new ObservableCollection<SigCollectInfoSelectViewModel>();
+        private ObservableCollection<SigCollectInfoSelectViewModel> sigCollectInfoViewModels = new ObservableCollection<SigCollectInfoSelectViewModel>();
 
         [Model.Attributes.CloneParameter(Model.Attributes.CloneMode.Ignore)]
         [JsonIgnore] // 防止重复序列化
@@ -150,19 +150,19 @@ namespace SelviRa.FcControllerComponents.ViewModels
                     this.Warnning=false;
                     if ((CollectMode)preActionFcStartCollection.GetAttribute("ColMode") != default(CollectMode))
                     {
-                        foreach (var item in msgCollectInfoViewModels)
+                        foreach (var item in sigCollectInfoViewModels)
                         {
                             if (item.Selected) { selectedSigDict[item.model.Guid] = ""; }
                             else { selectedSigDict.Remove(item.model.Guid); }
                         }
-                        msgCollectInfoViewModels.Clear();
+                        sigCollectInfoViewModels.Clear();
                         Dictionary<string, string> currentSigDict = new Dictionary<string,string>();
                         foreach (var item in preActionFcStartCollection.colSignals)
                         {
                             currentSigDict[item.Guid] = "";
                             SigCollectInfoSelectViewModel s = new SigCollectInfoSelectViewModel(item);
                             if (selectedSigDict.ContainsKey(item.Guid)) s.Selected = true;
-                            msgCollectInfoViewModels.Add(s);
+                            sigCollectInfoViewModels.Add(s);
                         }
                         foreach (var item in selectedSigDict)
                         {
@@ -179,14 +179,14 @@ namespace SelviRa.FcControllerComponents.ViewModels
                     this.Warnning = true;
 
                 }
-                return msgCollectInfoViewModels;
+                return sigCollectInfoViewModels;
 
             }
             set
             {
-                if (value != msgCollectInfoViewModels)
+                if (value != sigCollectInfoViewModels)
                 {
-                    msgCollectInfoViewModels = value;
+                    sigCollectInfoViewModels = value;
                     
                 }
             }
@@ -224,9 +224,9 @@ namespace SelviRa.FcControllerComponents.ViewModels
 
         public override List<ComboBoxItemTreeNode> GetVariablesInternes()
         {
-            var List = base.GetVariablesInternes();
+            var variables = base.GetVariablesInternes();
 
-            List.Add(new ComboBoxItemTreeNode()
+            variables.Add(new ComboBoxItemTreeNode()
             {
                 Id = Guid,
                 Name = "采集的FC信号数据",
@@ -234,7 +234,7 @@ namespace SelviRa.FcControllerComponents.ViewModels
                 Description = DisplayName,
                 IsInternal = true,
             });
-            return List;
+            return variables;
         }
 
         public override ElementModel ExportProperties(ElementModel dataModel = null)
